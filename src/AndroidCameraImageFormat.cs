@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// JPG is 0 and the default; PNG is 1.
+/// </summary>
+public enum AndroidCameraImageFormat {
+	JPG, PNG
+}

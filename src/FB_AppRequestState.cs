@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Pending is 0 and the default; Deleted is 1.
+/// </summary>
+public enum FB_AppRequestState {
+	Pending, 
+	Deleted
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Granted is 0 and the default; Declined is 1.
+/// </summary>
+public enum FB_PermissionStatus {
+	Granted, 
+	Declined
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Numbering starts at 1, so default value 0 is unnamed.
+/// </summary>
+public enum GADBannerSize {
+	BANNER = 1,
+	SMART_BANNER = 2,
+	FULL_BANNER = 3,
+	LEADERBOARD = 4,
+	MEDIUM_RECTANGLE = 5
+}

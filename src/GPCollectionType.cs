@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// GLOBAL is 0 and the default; FRIENDS is 1.
+/// </summary>
+public enum GPCollectionType {
+	GLOBAL = 0, FRIENDS = 1
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class LoadLevelButtonData : MonoBehaviour {
+
+	public string levelName;
+	public int levelNumber;
+	
+}
