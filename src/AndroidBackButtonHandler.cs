@@ -20,7 +20,7 @@ public class AndroidBackButtonHandler : MonoBehaviour {
   }
 
   private void OnDialogClose(AndroidDialogResult result) {
-    if (result == AndroidDialogResult.POSITIVE) {
+    if (result == AndroidDialogResult.YES) {
       Application.Quit();
     }
 

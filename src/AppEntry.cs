@@ -1,6 +1,4 @@
 using UnityEngine;
-using VoxelBusters.NativePlugins;
-using VoxelBusters.Utility;
 
 public class AppEntry : MonoBehaviour {
 

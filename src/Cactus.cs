@@ -1,5 +1,4 @@
 using UnityEngine;
-using tk2dRuntime.TileMap;
 
 /// <summary>
 /// Stands idle until it has no ground or propeller below it, then falls and removes whatever it

@@ -121,7 +121,7 @@ public class CameraController : MonoBehaviour {
 
 							// Stops following once the transition cloud begins fading and the gap
 							// is under one unit.
-							if ((transition) && (transition.GetState() == TransitionCloud.State.START_FADE) && dist < 1)
+							if ((transition) && (transition.GetState() == TransitionCloud.State.AWARDING) && dist < 1)
 							{
 								state = State.WAITING;
 							}

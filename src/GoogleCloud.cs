@@ -50,7 +50,7 @@ public class GoogleCloud : MonoBehaviour
 		// ignores calls while connecting.
 		if(GooglePlayConnection.State != GPConnectionState.STATE_CONNECTING)
 		{
-			if(GooglePlayConnection.State == GPConnectionState.STATE_DISCONNECTED || GooglePlayConnection.State == GPConnectionState.STATE_UNINITIALIZED)
+			if(GooglePlayConnection.State == GPConnectionState.STATE_DISCONNECTED || GooglePlayConnection.State == GPConnectionState.STATE_UNCONFIGURED)
 			{
 				GooglePlayConnection.Instance.Connect();
 			}

@@ -108,6 +108,9 @@ public class LevelManagement : MonoBehaviour
         LoadWorldSelectFromAwarding = false;
         LoadBuyMenuFromAwarding = false;
 
+        // The battery slots are the Battery objects under the container.
+        batteries = System.Array.ConvertAll(batteryContainer.GetComponentsInChildren<Battery>(true), battery => battery.gameObject);
+
         LoadStageList();
         PreloadResources();
         CreatePools();

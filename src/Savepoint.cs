@@ -118,6 +118,10 @@ public class Savepoint : MonoBehaviour {
 				Savepoint savepoint = g.GetComponent <Savepoint>();
 				if (savepoint)
 					savepoint.CreateSnapshot();
+
+				Stamper stamper = g.GetComponent <Stamper>();
+				if (stamper)
+					stamper.CreateSnapshot();
 			}
 	
 	}
@@ -196,6 +200,10 @@ public class Savepoint : MonoBehaviour {
 				Savepoint savepoint = g.GetComponent <Savepoint>();
 				if (savepoint)
 					savepoint.RestoreSnapshot();
+
+				Stamper stamper = g.GetComponent <Stamper>();
+				if (stamper)
+					stamper.RestoreSnapshot();
 			}
 	
 	}
