@@ -765,7 +765,7 @@ public class LevelManagement : MonoBehaviour
         // In the next level now
         m_currentLevel++;
 
-        if ( m_currentLevel > m_levelDescriptions.Length )
+        if ( m_currentLevel >= m_levelDescriptions.Length )
         {
             m_currentLevel = 0;
         }

@@ -24,15 +24,16 @@ public static class Settings
 		return false;
 	}
 
-	// The camera scrolls as fast as the player walks, so a walking player keeps his place on screen.
+	// The camera scrolls a little slower than the player walks: a walking player catches up with it,
+	// and from then on it keeps pace with him.
 	public static float GetCameraSpeed()
 	{
-		return 5.0f;
+		return 4.0f;
 	}
 
 	public static float GetCameraHardcoreSpeed()
 	{
-		return 7.5f;
+		return 6.0f;
 	}
 
 	// How far ahead of the player the camera centre stays.

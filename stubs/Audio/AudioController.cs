@@ -1,5 +1,6 @@
 // Stand-in for the audio add-on (AudioController, AudioObject, SingletonMonoBehaviour): nothing is
-// heard; what plays is kept as AudioObjects under the controller until it is stopped.
+// heard; what plays is kept as AudioObjects under the controller until it is stopped. Music that
+// is turned off is held, and resumes when music is turned on again.
 using UnityEngine;
 
 public class SingletonMonoBehaviour<T> : MonoBehaviour where T : SingletonMonoBehaviour<T>
@@ -32,21 +33,11 @@ public class AudioObject : MonoBehaviour
 
 public class AudioController : SingletonMonoBehaviour<AudioController>
 {
-	bool m_musicEnabled = true;
 	bool m_soundMuted;
 	AudioObject m_music;
 
-	/// <summary>Turning music off stops it.</summary>
-	public bool musicEnabled
-	{
-		get { return m_musicEnabled; }
-		set
-		{
-			m_musicEnabled = value;
-			if (!value)
-				Stop(m_music);
-		}
-	}
+	/// <summary>Turning music off holds the music; turning it on again resumes it.</summary>
+	public bool musicEnabled = true;
 
 	/// <summary>Muting stops the sounds that play.</summary>
 	public bool soundMuted
@@ -63,13 +54,13 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 	}
 
 	/// <summary>The music that plays, or null.</summary>
-	public string music { get { return m_music && !m_music.m_stopped ? m_music.audioID : null; } }
+	public string music { get { return musicEnabled && m_music && !m_music.m_stopped ? m_music.audioID : null; } }
 
-	/// <summary>Whether a sound or music of that id plays.</summary>
+	/// <summary>Whether a sound of that id plays.</summary>
 	public bool IsPlaying(string audioID)
 	{
 		foreach (AudioObject sound in GetComponentsInChildren<AudioObject>(true))
-			if (sound.audioID == audioID && !sound.m_stopped)
+			if (sound.audioID == audioID && !sound.m_stopped && sound != m_music)
 				return true;
 		return false;
 	}
@@ -100,7 +91,7 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 	public static AudioObject PlayMusic(string audioID)
 	{
 		AudioController controller = Instance;
-		if (!controller || !controller.m_musicEnabled)
+		if (!controller || !controller.musicEnabled)
 			return null;
 		Stop(controller.m_music);
 		controller.m_music = controller.Create(audioID);
@@ -113,5 +104,5 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 			Stop(Instance.m_music);
 	}
 
-	public static bool IsMusicEnabled() { return Instance && Instance.m_musicEnabled; }
+	public static bool IsMusicEnabled() { return Instance && Instance.musicEnabled; }
 }

@@ -63,8 +63,12 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		return new tk2dSpriteAnimationClip { name = name };
 	}
 
-	/// <summary>Starts the clip from its first frame, even when it plays already.</summary>
-	public void Play(string name) { PlayFrom(name, 0f); }
+	/// <summary>Starts the clip from its first frame; the clip that plays already plays on.</summary>
+	public void Play(string name)
+	{
+		if (!Playing || CurrentClip.name != name)
+			PlayFrom(name, 0f);
+	}
 
 	/// <summary>Starts the clip at the frame reached after that many seconds.</summary>
 	public void PlayFrom(string name, float clipStartTime)
