@@ -67,6 +67,23 @@ public class LevelPlayTests : LevelTest
 	}
 
 	[Fact]
+	public void ABeamSpendsTheTopChargeAndMovesTheChargeInProgressDown()
+	{
+		PlayLevel(4);
+		tk2dClippedSprite first = management.batteries[0].GetComponent<Battery>().filling.GetComponent<tk2dClippedSprite>();
+		tk2dClippedSprite second = management.batteries[1].GetComponent<Battery>().filling.GetComponent<tk2dClippedSprite>();
+		Assert.True(Wait(() => Energy.GetNumberOfChargedBatteries() == 1 && second.ClipRect.height > 0.4f));
+		float inProgress = second.ClipRect.height;
+		Click(HeroObject.transform.position.x + 10, 10);
+		Engine.Run();
+		Assert.Equal(0, Energy.GetNumberOfChargedBatteries());
+		Assert.Equal(Battery.State.DISCHARGED, management.batteries[0].GetComponent<Battery>().state);
+		// The charge went on for the click's frame before the beam took it.
+		Assert.InRange(first.ClipRect.height, inProgress, inProgress + 0.01f);
+		Assert.Equal(0f, second.ClipRect.height);
+	}
+
+	[Fact]
 	public void LeftBehindTheHeroDiesAndTheCameraRewindsToWhereHeBeamsIn()
 	{
 		levelContent = level => { Block(level, 30, 5); Block(level, 30, 10); Block(level, 30, 15); };
