@@ -22,7 +22,6 @@ namespace UnityEngine
 		static readonly Dictionary<string, Action> s_builders = new Dictionary<string, Action>();
 		internal static readonly List<string> s_buildOrder = new List<string>();
 		static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
-		static int s_frame;
 
 		/// <summary>Add-on stand-ins clear their own static state here.</summary>
 		internal static event Action Resetting;
@@ -66,7 +65,6 @@ namespace UnityEngine
 			s_nextFrame.Clear();
 			s_builders.Clear();
 			s_buildOrder.Clear();
-			s_frame = 0;
 			LoadedScene = null;
 			QuitRequested = false;
 			Time.Reset();
@@ -131,7 +129,6 @@ namespace UnityEngine
 
 		static void Step()
 		{
-			s_frame++;
 			Time.Advance(FrameTime);
 
 			List<Action> answers = s_nextFrame;
@@ -177,7 +174,7 @@ namespace UnityEngine
 					any = true;
 					b.OnActivated();
 					b.m_started = true;
-					Call(b, "Start", null, false);
+					Call(b, "Start", null);
 				}
 			}
 		}
@@ -186,7 +183,7 @@ namespace UnityEngine
 		{
 			foreach (MonoBehaviour b in Behaviours())
 				if (b.m_started && Runs(b) && !b.gameObject.IsPrefab)
-					Call(b, "Update", null, false);
+					Call(b, "Update", null);
 		}
 
 		static void RunTimers()
@@ -484,7 +481,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Calls the named message on target if it has it; tells whether it had.</summary>
-		internal static bool Call(object target, string name, object value, bool hasValue)
+		internal static bool Call(object target, string name, object value)
 		{
 			MethodInfo method = FindMethod(target.GetType(), name);
 			if (method == null)
@@ -502,11 +499,11 @@ namespace UnityEngine
 		}
 
 		/// <summary>SendMessage: every behaviour of the object that has the method.</summary>
-		internal static void Send(GameObject go, string name, object value, bool hasValue)
+		internal static void Send(GameObject go, string name, object value)
 		{
 			foreach (Component c in go.m_components.ToArray())
 				if (c is MonoBehaviour && !c.m_destroyed)
-					Call(c, name, value, hasValue);
+					Call(c, name, value);
 		}
 
 		class PendingLoad

@@ -169,8 +169,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Calls the named method on every behaviour of this object that has it.</summary>
-		public void SendMessage(string methodName) { Engine.Send(this, methodName, null, false); }
-		public void SendMessage(string methodName, object value) { Engine.Send(this, methodName, value, true); }
+		public void SendMessage(string methodName) { Engine.Send(this, methodName, null); }
 
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
@@ -232,7 +231,7 @@ namespace UnityEngine
 			if (m_awoken)
 				return;
 			m_awoken = true;
-			Engine.Call(this, "Awake", null, false);
+			Engine.Call(this, "Awake", null);
 		}
 
 		/// <summary>Runs the named IEnumerator method as a coroutine on frame time.</summary>
@@ -246,7 +245,7 @@ namespace UnityEngine
 		/// <summary>Calls the named method after time seconds.</summary>
 		public void Invoke(string methodName, float time)
 		{
-			Engine.AddTimer(this, Time.time + time, () => Engine.Call(this, methodName, null, false));
+			Engine.AddTimer(this, Time.time + time, () => Engine.Call(this, methodName, null));
 		}
 	}
 
@@ -259,7 +258,7 @@ namespace UnityEngine
 		public Vector3 localScale = Vector3.one;
 		Quaternion m_localRotation = Quaternion.identity;
 
-		public Quaternion localRotation
+		internal Quaternion localRotation
 		{
 			get { return m_localRotation; }
 			set { m_localRotation = value.Normalized(); }

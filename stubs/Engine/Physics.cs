@@ -183,8 +183,8 @@ namespace UnityEngine
 				Collider[] pair;
 				if (!triggers.Contains(key) && s_pairs.TryGetValue(key, out pair) && pair[0] && pair[1])
 				{
-					Engine.Send(pair[0].gameObject, "OnTriggerExit", pair[1], true);
-					Engine.Send(pair[1].gameObject, "OnTriggerExit", pair[0], true);
+					Engine.Send(pair[0].gameObject, "OnTriggerExit", pair[1]);
+					Engine.Send(pair[1].gameObject, "OnTriggerExit", pair[0]);
 				}
 			}
 			s_triggers = triggers;
@@ -232,9 +232,9 @@ namespace UnityEngine
 				triggers.Add(key);
 				if (!s_triggers.Contains(key))
 				{
-					Engine.Send(own.gameObject, "OnTriggerEnter", other, true);
+					Engine.Send(own.gameObject, "OnTriggerEnter", other);
 					if (other.Works)
-						Engine.Send(other.gameObject, "OnTriggerEnter", own, true);
+						Engine.Send(other.gameObject, "OnTriggerEnter", own);
 				}
 				return;
 			}
@@ -251,13 +251,13 @@ namespace UnityEngine
 			collisions.Add(key);
 			if (!s_collisions.Contains(key))
 			{
-				Engine.Send(own.gameObject, "OnCollisionEnter", new Collision { collider = other }, true);
-				Engine.Send(other.gameObject, "OnCollisionEnter", new Collision { collider = own }, true);
+				Engine.Send(own.gameObject, "OnCollisionEnter", new Collision { collider = other });
+				Engine.Send(other.gameObject, "OnCollisionEnter", new Collision { collider = own });
 			}
 			if (own.Works && other.Works)
 			{
-				Engine.Send(own.gameObject, "OnCollisionStay", new Collision { collider = other }, true);
-				Engine.Send(other.gameObject, "OnCollisionStay", new Collision { collider = own }, true);
+				Engine.Send(own.gameObject, "OnCollisionStay", new Collision { collider = other });
+				Engine.Send(other.gameObject, "OnCollisionStay", new Collision { collider = own });
 			}
 		}
 

@@ -19,7 +19,6 @@ public class GooglePlayConnectionResult
 public class GP_SnapshotMeta
 {
 	public string Title;
-	public string Description;
 }
 
 public class GP_Snapshot
@@ -109,7 +108,7 @@ public class GooglePlaySavedGamesManager : SA_Singleton<GooglePlaySavedGamesMana
 	/// <summary>Saves (or replaces) the snapshot of that name.</summary>
 	public void CreateNewSnapshot(string name, string description, Texture2D coverImage, string spanshotData, long PlayedTime)
 	{
-		GP_Snapshot snapshot = new GP_Snapshot { meta = new GP_SnapshotMeta { Title = name, Description = description }, stringData = spanshotData };
+		GP_Snapshot snapshot = new GP_Snapshot { meta = new GP_SnapshotMeta { Title = name }, stringData = spanshotData };
 		Keep(snapshot);
 		Engine.Later(() =>
 		{
