@@ -172,7 +172,6 @@ namespace UnityEngine
 					if (b.m_started || !Runs(b) || b.gameObject.IsPrefab)
 						continue;
 					any = true;
-					b.OnActivated();
 					b.m_started = true;
 					Call(b, "Start", null);
 				}
