@@ -479,12 +479,12 @@ namespace UnityEngine
 			return method;
 		}
 
-		/// <summary>Calls the named message on target if it has it; tells whether it had.</summary>
-		internal static bool Call(object target, string name, object value)
+		/// <summary>Calls the named message on target if it has it.</summary>
+		internal static void Call(object target, string name, object value)
 		{
 			MethodInfo method = FindMethod(target.GetType(), name);
 			if (method == null)
-				return false;
+				return;
 			object[] args = method.GetParameters().Length == 1 ? new object[] { value } : null;
 			try
 			{
@@ -494,7 +494,6 @@ namespace UnityEngine
 			{
 				ExceptionDispatchInfo.Capture(e.InnerException).Throw();
 			}
-			return true;
 		}
 
 		/// <summary>SendMessage: every behaviour of the object that has the method.</summary>
