@@ -71,6 +71,15 @@ public abstract class GameTest
 		return go;
 	}
 
+	/// <summary>A UI toggle with a collider whose change runs the target's method.</summary>
+	protected static UIToggle Toggle(string name, MonoBehaviour target, string method, GameObject parent = null)
+	{
+		UIToggle toggle = Make<UIToggle>(name, parent);
+		toggle.gameObject.AddComponent<BoxCollider>();
+		toggle.onChange.Add(new EventDelegate(target, method));
+		return toggle;
+	}
+
 	/// <summary>What the UI camera does on a tap: the click reaches a button whose collider is on.</summary>
 	protected static void Tap(GameObject button)
 	{

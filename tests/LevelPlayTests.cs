@@ -151,11 +151,9 @@ public class LevelPlayTests : LevelTest
 		Assert.True(pauseMenu.m_restartButton.activeSelf);
 		Assert.False(management.pauseButton.collider.enabled);
 
-		pauseMenu.GetComponent<AudioPrefs>().soundButton.value = false;
-		pauseMenu.OnSoundOnOff();
+		Tap(pauseMenu.GetComponent<AudioPrefs>().soundButton.gameObject);
 		Assert.Null(audio.music);
-		pauseMenu.GetComponent<AudioPrefs>().soundButton.value = true;
-		pauseMenu.OnSoundOnOff();
+		Tap(pauseMenu.GetComponent<AudioPrefs>().soundButton.gameObject);
 		Assert.Equal("World01_Track_01", audio.music);
 
 		Engine.KeyDown(KeyCode.Escape);

@@ -147,7 +147,7 @@ public abstract class LevelTest : GameTest
 		GameObject ui = Make("New Game Object");
 		ui.tag = "PauseMenu";
 		pauseMenu = Make<PauseMenu>("PauseMenu", ui);
-		pauseMenu.gameObject.AddComponent<AudioPrefs>().soundButton = Make<UIToggle>("SoundToggle", ui);
+		pauseMenu.gameObject.AddComponent<AudioPrefs>().soundButton = Toggle("SoundToggle", pauseMenu, "OnSoundOnOff", ui);
 		pauseMenu.m_continueButton = Animated("Continue", ui, 0.25f, "MoveIn", "MoveOut").gameObject;
 		pauseMenu.m_restartButton = Animated("Restart", ui, 0.25f, "MoveIn", "MoveOut").gameObject;
 		pauseMenu.m_levelSelectButton = Animated("LevelSelect", ui, 0.25f, "MoveIn", "MoveOut").gameObject;

@@ -13,7 +13,7 @@ public class MenuTests : GameTest
 		menu.playServicesButtonSprite = menu.playServicesButton.GetComponent<UISprite>();
 		menu.cloudBlende = Clouds();
 		menu.audioController = Engine.Prefab("AudioController").AddComponent<AudioController>();
-		menu.gameObject.AddComponent<AudioPrefs>().soundButton = Make<UIToggle>("SoundToggle");
+		menu.gameObject.AddComponent<AudioPrefs>().soundButton = Toggle("SoundToggle", menu, "OnSoundOnOff");
 		return menu;
 	}
 
@@ -93,14 +93,12 @@ public class MenuTests : GameTest
 		Assert.False(audio.musicEnabled);
 		Assert.True(audio.soundMuted);
 
-		toggle.value = true;
-		menu.OnSoundOnOff();
+		Tap(toggle.gameObject);
 		Assert.Equal(1, PlayerPrefs.GetInt("SoundOnOff"));
 		Assert.Equal("World01_Track_01", audio.music);
 		Assert.False(audio.soundMuted);
 
-		toggle.value = false;
-		menu.OnSoundOnOff();
+		Tap(toggle.gameObject);
 		Assert.Equal(0, PlayerPrefs.GetInt("SoundOnOff"));
 		Assert.Null(audio.music);
 		Assert.Null(AudioController.Play("ButtonPress"));
@@ -111,8 +109,7 @@ public class MenuTests : GameTest
 	{
 		StartMenu menu = StartMenuScene();
 		Engine.Run();
-		menu.GetComponent<AudioPrefs>().soundButton.value = false;
-		menu.OnSoundOnOff();
+		Tap(menu.GetComponent<AudioPrefs>().soundButton.gameObject);
 		Assert.False(PlayerPrefs.HasKey("SoundOnOff"));
 		Assert.True(StartMenu.audioControllerObject.musicEnabled);
 	}

@@ -99,7 +99,7 @@ public class StoreTests : GameTest
 		PlayerPrefs.SetInt("UnlockedLevelWorld_02", 9);
 		PlayerPrefs.SetFloat("ScoreLevel_World_01_1", 0.9f);
 		PlayerPrefs.SetInt(BillingManager.IAP_WORLD_3, 1);
-		CloudHolds("{\"UnlockedLevelWorld_01\":\"8\",\"UnlockedLevelWorld_02\":\"4\",\"ScoreLevel_World_01_1\":\"0.5\",\"ScoreLevel_World_01_2\":\"0.75\","
+		CloudHolds("{\"UnlockedLevelWorld_01\":\"8\",\"UnlockedLevelWorld_02\":\"4\",\"ScoreLevel_World_01_1\":\"" + 0.5f + "\",\"ScoreLevel_World_01_2\":\"" + 0.75f + "\","
 			+ "\"ScoreLevel_World_01_3\":\"0\",\"iap_world_2\":\"1\",\"iap_world_3\":\"0\"}");
 		SignIn();
 

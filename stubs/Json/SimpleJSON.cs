@@ -1,6 +1,7 @@
 // Stand-in for the JSON library (SimpleJSON: JSONNode, JSONClass, JSONData, JSON), handing the
 // reading and writing of JSON text on to System.Text.Json. A missing key gives a node that equals
-// null and reads as 0; text that is no JSON parses to null.
+// null and reads as 0; text that is no JSON parses to null. Numbers are read in the current
+// culture, as the game writes them with ToString().
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text.Json;
@@ -19,7 +20,7 @@ namespace SimpleJSON
 			get
 			{
 				int i;
-				return int.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out i) ? i : (int)AsFloat;
+				return int.TryParse(Value, NumberStyles.Integer, CultureInfo.CurrentCulture, out i) ? i : (int)AsFloat;
 			}
 		}
 
@@ -28,7 +29,7 @@ namespace SimpleJSON
 			get
 			{
 				float f;
-				return float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : 0f;
+				return float.TryParse(Value, NumberStyles.Float, CultureInfo.CurrentCulture, out f) ? f : 0f;
 			}
 		}
 

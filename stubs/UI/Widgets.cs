@@ -1,6 +1,7 @@
 // Stand-in for the UI add-on's widgets, buttons, grid, panels and camera (UILabel, UISprite,
 // UIButton, UIButtonScale, UIToggle, UIGrid, UIPanel, SpringPanel, UICamera, UIRoot, NGUITools).
-// Nothing is drawn; widgets keep what the game sets, buttons run their delegates on OnClick.
+// Nothing is drawn; widgets keep what the game sets, buttons run their delegates on OnClick,
+// toggles flip their value on OnClick and then run their onChange delegates.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -41,6 +42,17 @@ public class UIButtonScale : MonoBehaviour { }
 public class UIToggle : MonoBehaviour
 {
 	public bool value;
+	public List<EventDelegate> onChange = new List<EventDelegate>();
+
+	/// <summary>The click message: flips the value and runs the delegates while the toggle is enabled.</summary>
+	void OnClick()
+	{
+		if (enabled)
+		{
+			value = !value;
+			EventDelegate.Execute(onChange);
+		}
+	}
 }
 
 public class UIRoot : MonoBehaviour { }
