@@ -38,8 +38,7 @@ public class EventDelegate
 	public EventDelegate(MonoBehaviour target, string methodName)
 	{
 		m_target = target;
-		for (System.Type t = target.GetType(); t != null && m_method == null; t = t.BaseType)
-			m_method = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+		m_method = Engine.FindMethod(target.GetType(), methodName);
 		parameters = new Parameter[m_method.GetParameters().Length];
 	}
 
