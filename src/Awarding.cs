@@ -99,7 +99,7 @@ using UnityEngine;
             ShowAwardingStep1();
             // ShowAwardingStep1 runs every frame here, but its activeSelf guard starts the
             // slide-in only once.
-            if (!feedbackAnimation.GetComponent<Animation>().isPlaying)
+            if (!counterAnimation.GetComponent<Animation>().isPlaying)
             {
               SetState(State.SHOW_AWARDING_STEP_2);
             }

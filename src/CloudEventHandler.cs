@@ -15,8 +15,10 @@ public class CloudEventHandler : MonoBehaviour {
 	}
 
 	public void OnMoveOutEnd() {
-		m_pauseMenu.DisablePauseMenuButtons();
+		if(m_pauseMenu)
+			m_pauseMenu.DisablePauseMenuButtons();
 		gameObject.SetActive(false);
-		m_levelManagement.Pause(false);
+		if(m_levelManagement)
+			m_levelManagement.Pause(false);
 	}
 }

@@ -148,11 +148,13 @@ public class EnergyManager : MonoBehaviour {
 
     /// <summary>
     /// Clips the current slot's filling to the charged fraction, e.g. 0.6 s accumulated with a 1.2
-    /// s charging time shows half a battery. Indexes batteries[m_numberOfChargedBatteries], so the
-    /// count must be below the array length.
+    /// s charging time shows half a battery. Draws nothing once every owned slot is charged.
     /// </summary>
     private void FillCurrentBattery()
     {
+        if (m_numberOfChargedBatteries >= m_upgrades.batteries)
+            return;
+
         float filling = m_eneryAccumulation / m_upgrades.ChargingTime();
 
         GameObject currentBattery = m_levelManagement.batteries[m_numberOfChargedBatteries];
@@ -183,8 +185,7 @@ public class EnergyManager : MonoBehaviour {
             battery.DoLoadingEffect();
 
             m_numberOfChargedBatteries++;
-            // Redraws the leftover on the next slot; when the last owned slot has just been filled
-            // this reads the slot after it.
+            // Redraws the leftover on the next slot, if one is owned.
             FillCurrentBattery();
         }
     }

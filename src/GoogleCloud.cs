@@ -326,8 +326,8 @@ public class GoogleCloud : MonoBehaviour
 			}
 		}
 		
-		//If there is no snapshot with the title, then a new one may be created
-		if(!snapshotExistant)
+		//If the listing shows no snapshot with the title, then a new one may be created
+		if(result.IsSucceeded && !snapshotExistant)
 		{
 			cloudSavePermisssion = true;
 		}

@@ -166,7 +166,7 @@ public class PlayerController : MonoBehaviour
                 m_rigidBody.velocity = Vector3.right * crushingSpeed;
                 m_rigidBody.useGravity = false;
                 meshRenderer.enabled = true;
-                // The taller collider is restored to normal when crushing ends in Update.
+                // The normal collider comes back with the next fall, however crushing ends.
                 m_boxCollider.size = m_crushingBoxColliderSize;
                 break;
 
@@ -195,6 +195,7 @@ public class PlayerController : MonoBehaviour
                 m_rigidBody.isKinematic = false;
                 m_rigidBody.velocity = Vector3.zero;
                 collider.isTrigger = false;
+                m_boxCollider.size = m_normalBoxColliderSize;
                 break;
 
             case State.LAND:
@@ -345,8 +346,8 @@ public class PlayerController : MonoBehaviour
                     m_beamTarget.z = 0.0f;
 
                     // carefully round with 5 x offset and 5 y offset
-                    m_beamTarget.x = (int) ((m_beamTarget.x + 2.5f) / 5) * 5;
-                    m_beamTarget.y = (int) ((m_beamTarget.y + 2.5f) / 5) * 5;
+                    m_beamTarget.x = (int) Math.Floor((m_beamTarget.x + 2.5f) / 5) * 5;
+                    m_beamTarget.y = (int) Math.Floor((m_beamTarget.y + 2.5f) / 5) * 5;
 
 
                     // A beam needs a charge and is refused while exploding, dead or inside a

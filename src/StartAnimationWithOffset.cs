@@ -15,7 +15,7 @@ public class StartAnimationWithOffset : MonoBehaviour {
 			if (randomOffset) {
 				// The integer overload excludes the maximum, so this gives 0 to 199.
 				int offsetPercent = Random.Range(0, 200);
-				animation[animation.clip.name].time = (float)offsetPercent;
+				animation[animation.clip.name].time = offsetPercent / 100f * animation[animation.clip.name].length;
 			} else {
 				animation[animation.clip.name].time = offsetTime;
 			}

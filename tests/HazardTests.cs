@@ -45,9 +45,7 @@ public class HazardTests : LevelTest
 		GameObject crate = null;
 		levelContent = level =>
 		{
-			GameObject canon = Solid("Canon", level, 20, 5);
-			Sprite(canon).Library.Add(Clip("Canon_Shot", 3, 1));
-			canon.AddComponent<Canon>().emitter = At(Make("Emitter", canon), 24, 10);
+			Canon(level);
 			crate = Box("Crate", level, 30, 10);
 			crate.AddComponent<Crushable>().type = Crushable.Type.DOCUMENTS;
 		};
@@ -59,6 +57,26 @@ public class HazardTests : LevelTest
 		Assert.True(audio.IsPlaying("CrushPaper"));
 		Assert.True(Wait(() => State == PlayerController.State.FALL));
 		Assert.True(HeroObject.transform.position.x >= 35);
+	}
+
+	/// <summary>A cannon at x 20 that fires the hero out at (24, 10).</summary>
+	static void Canon(GameObject level)
+	{
+		GameObject canon = Solid("Canon", level, 20, 5);
+		Sprite(canon).Library.Add(Clip("Canon_Shot", 3, 1));
+		canon.AddComponent<Canon>().emitter = At(Make("Emitter", canon), 24, 10);
+	}
+
+	[Fact]
+	public void ABeamOutOfACrushGivesTheHeroHisSizeBack()
+	{
+		levelContent = Canon;
+		PlayLevel(1);
+		Assert.True(Wait(() => State == PlayerController.State.CRUSH && Energy.IsBatteryCharged()));
+		Click(30, 10);
+		Engine.Run();
+		Assert.True(Wait(() => State == PlayerController.State.WALK));
+		Assert.Equal(new Vector3(2, 4, 2), HeroObject.GetComponent<BoxCollider>().size);
 	}
 
 	[Fact]

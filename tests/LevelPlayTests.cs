@@ -67,6 +67,36 @@ public class LevelPlayTests : LevelTest
 	}
 
 	[Fact]
+	public void AClickLeftOfTheStartBeamsToTheNearestCellThere()
+	{
+		PlayLevel(1);
+		Assert.True(Wait(Energy.IsBatteryCharged));
+		Click(-3, 7);
+		Engine.Run();
+		Assert.Equal(-5f, HeroObject.transform.position.x, 1);
+		Assert.Equal(5f, HeroObject.transform.position.y, 1);
+	}
+
+	[Fact]
+	public void EverySlotOwnedFillsAndComesBackFullAfterADeath()
+	{
+		batterySlots = 3;
+		holes = new[] { 45f, 50f, 55f };
+		levelContent = level =>
+		{
+			GameObject savepoint = Box("Savepoint", level, 35, 5);
+			savepoint.AddComponent<Savepoint>();
+			Make<ParticleSystem>("Effect", savepoint).gameObject.AddComponent<Animation>();
+			Sprite(savepoint);
+		};
+		PlayLevel(20);
+		Assert.True(Wait(() => Energy.GetNumberOfChargedBatteries() == 3));
+		Assert.True(Wait(() => cameraController.state == CameraController.State.REWIND, 900));
+		Assert.True(Wait(() => HeroObject.activeSelf));
+		Assert.Equal(3, Energy.GetNumberOfChargedBatteries());
+	}
+
+	[Fact]
 	public void ABeamSpendsTheTopChargeAndMovesTheChargeInProgressDown()
 	{
 		PlayLevel(4);
@@ -162,6 +192,17 @@ public class LevelPlayTests : LevelTest
 		Assert.True(management.pauseButton.collider.enabled);
 		Engine.Run(10);
 		Assert.True(HeroObject.transform.position.x > hero.x + 0.5f);
+	}
+
+	[Fact]
+	public void CloudsMovingOutWhereNoPauseMenuIsJustHide()
+	{
+		Animation clouds = Make<Animation>("PauseClouds");
+		clouds.AddClip("MoveOutWithEvent", 0.25f, "OnMoveOutEnd");
+		clouds.gameObject.AddComponent<CloudEventHandler>();
+		Engine.Run();
+		clouds.Play("MoveOutWithEvent");
+		Assert.True(Wait(() => !clouds.gameObject.activeSelf, 30));
 	}
 
 	[Theory]

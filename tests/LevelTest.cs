@@ -20,6 +20,8 @@ public abstract class LevelTest : GameTest
 	protected float endX = 60f;
 	/// <summary>Where the ground row has no block.</summary>
 	protected float[] holes = new float[0];
+	/// <summary>How many battery slots the frame's container holds.</summary>
+	protected int batterySlots = 4;
 
 	protected GameObject HeroObject { get { return management.player; } }
 	protected PlayerController Hero { get { return management.player.GetComponent<PlayerController>(); } }
@@ -126,7 +128,7 @@ public abstract class LevelTest : GameTest
 		management.deathCornerTop = Make<tk2dSprite>("DeathCornerTop", frame);
 		management.deathCornerBottom = Make<tk2dSprite>("DeathCornerBottom", frame);
 		management.batteryContainer = Make("Batteries", frame);
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < batterySlots; i++)
 		{
 			Battery battery = Make<Battery>("Battery", management.batteryContainer);
 			battery.gameObject.AddComponent<BatteryFollow>();

@@ -134,6 +134,18 @@ public class StoreTests : GameTest
 	}
 
 	[Fact]
+	public void ACloudSaveThatCouldNotBeReadIsNotOverwritten()
+	{
+		PlayerPrefs.SetInt("UnlockedLevelWorld_01", 2);
+		CloudHolds("{\"UnlockedLevelWorld_01\":\"8\"}");
+		GooglePlaySavedGamesManager.Instance.unreachable = true;
+		SignIn();
+		GooglePlaySavedGamesManager.Instance.unreachable = false;
+		GoogleCloud.SavePlayerPrefsToGoogleCloud();
+		Assert.Equal(8, JSON.Parse(GooglePlaySavedGamesManager.Instance.SavedData(CloudSave))["UnlockedLevelWorld_01"].AsInt);
+	}
+
+	[Fact]
 	public void ACloudSaveThatIsNoJsonChangesNothing()
 	{
 		PlayerPrefs.SetInt("UnlockedLevelWorld_01", 5);

@@ -1,7 +1,7 @@
 // Stand-in for the phone plug-in's sign-in and saved games (GooglePlayConnection,
 // GooglePlayConnectionResult, GooglePlaySavedGamesManager, GP_Snapshot, GP_SnapshotMeta,
 // GP_SpanshotLoadResult, GP_SnapshotConflict, GooglePlayResult): state kept in memory, answers on
-// the next frame, sign-in always succeeds.
+// the next frame, sign-in always succeeds; the host can make saved games unreachable.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -93,6 +93,9 @@ public class GooglePlaySavedGamesManager : SA_Singleton<GooglePlaySavedGamesMana
 	readonly Dictionary<string, GP_Snapshot> m_snapshots = new Dictionary<string, GP_Snapshot>();
 	List<GP_SnapshotMeta> m_available = new List<GP_SnapshotMeta>();
 
+	/// <summary>Host: while set, loading and listing answer failure, as without a network.</summary>
+	public bool unreachable;
+
 	/// <summary>The saves found by the last LoadAvailableSavedGames.</summary>
 	public List<GP_SnapshotMeta> AvailableGameSaves { get { return m_available; } }
 
@@ -122,8 +125,8 @@ public class GooglePlaySavedGamesManager : SA_Singleton<GooglePlaySavedGamesMana
 	{
 		Engine.Later(() =>
 		{
-			GP_Snapshot snapshot;
-			bool found = m_snapshots.TryGetValue(name, out snapshot);
+			GP_Snapshot snapshot = null;
+			bool found = !unreachable && m_snapshots.TryGetValue(name, out snapshot);
 			if (ActionGameSaveLoaded != null)
 				ActionGameSaveLoaded(new GP_SpanshotLoadResult { IsSucceeded = found, Snapshot = snapshot });
 		});
@@ -134,10 +137,11 @@ public class GooglePlaySavedGamesManager : SA_Singleton<GooglePlaySavedGamesMana
 		Engine.Later(() =>
 		{
 			m_available = new List<GP_SnapshotMeta>();
-			foreach (GP_Snapshot snapshot in m_snapshots.Values)
-				m_available.Add(snapshot.meta);
+			if (!unreachable)
+				foreach (GP_Snapshot snapshot in m_snapshots.Values)
+					m_available.Add(snapshot.meta);
 			if (ActionAvailableGameSavesLoaded != null)
-				ActionAvailableGameSavesLoaded(new GooglePlayResult { IsSucceeded = true });
+				ActionAvailableGameSavesLoaded(new GooglePlayResult { IsSucceeded = !unreachable });
 		});
 	}
 }
