@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using System.Xml.Serialization;
 using System;
 
 public class BuyLevelPack : MonoBehaviour

@@ -37,10 +37,6 @@ public class Canon : MonoBehaviour {
     /// </summary>
     bool m_hendrikInside = false;
 
-    public Canon()
-    {
-    }
-
     public void killHendrik()
     {
         if (m_hendrikInside)

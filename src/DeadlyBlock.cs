@@ -14,10 +14,6 @@ public class DeadlyBlock : MonoBehaviour {
 
     LevelManagement m_levelManagement;
 
-    public DeadlyBlock()
-    {
-    }
-
     // Use this for initialization
     void Start () {
         m_levelManagement = GameObject.Find("LevelManagement").GetComponent<LevelManagement>();

@@ -4,10 +4,6 @@ public class DeathCollider : MonoBehaviour {
 
     private bool isDeadly = true;
 
-    public DeathCollider()
-    {
-    }
-
     void OnCollisionStay(Collision collision)
     {
         if (isDeadly)

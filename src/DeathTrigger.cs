@@ -2,10 +2,6 @@ using UnityEngine;
 
 public class DeathTrigger : MonoBehaviour {
 
-    public DeathTrigger()
-    {
-    }
-
     void OnTriggerEnter(Collider collider)
     {
         Die(collider.gameObject);

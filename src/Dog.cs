@@ -28,10 +28,6 @@ public class Dog : MonoBehaviour {
     /// </summary>
     private UnityEngine.Object dogCollectable;
 
-    public Dog()
-    {
-    }
-
     // Use this for initialization
     void Start () {
        	m_state = State.FLY;

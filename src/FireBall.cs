@@ -8,10 +8,6 @@ public class FireBall : MonoBehaviour {
     public GameObject fireBallExplosion;
     private bool m_paused;
 
-    public FireBall()
-    {
-    }
-
     // Use this for initialization
     void Start() {
         m_paused = false;

@@ -17,10 +17,6 @@ public class Fish : MonoBehaviour {
     bool m_isScared = false;
     bool m_exploding = false;
 
-    public Fish()
-    {
-    }
-
     // Use this for initialization
     void Start () {
         m_exploding = false;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using UnityEngine;
 
 public class WorldSelect : MonoBehaviour 
 {

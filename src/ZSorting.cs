@@ -3,8 +3,6 @@ using UnityEngine;
 [ExecuteInEditMode]
 public class ZSorting : MonoBehaviour{
 		public int _offset;
-	public ZSorting(){
-	}
 	public void Sort() {
 		var sprite = GetComponent<tk2dSprite> ();
 		if(sprite){
