@@ -344,7 +344,7 @@ using UnityEngine;
     {
       // Score is the collected fraction of the maximum, e.g. 30 of 40 gives 0.75. A zero maximum
       // divides to infinity or NaN; the clamp turns infinity into 1.
-      var score = (float)m_collected / (float)m_maxScore;
+      var score = (float)m_collected / m_maxScore;
       score = Mathf.Clamp(score, 0f, 1f);
       var currentLevel = m_levelManagement.currentLevel();
       var levelDescription = m_levelManagement.LevelDescriptions()[currentLevel];

@@ -325,7 +325,7 @@ public class BuildLevelSelectMenu : MonoBehaviour {
 	
 		float x = -scrollView.transform.localPosition.x;
 	
-		m_currentPage = (int)((x + (double)alignmentGrid.cellWidth / 2.0) / alignmentGrid.cellWidth) + 1;
+		m_currentPage = (int)((x + alignmentGrid.cellWidth / 2.0) / alignmentGrid.cellWidth) + 1;
 		pageNumberLabel.text = m_currentPage.ToString() + "/" + m_numberOfPages;
 	
 		if(state == State.START) {

@@ -14,10 +14,10 @@ public class Canon : MonoBehaviour {
         LAND
 	};
 
-	private Canon.State state;
+	private State state;
 
 	private struct Snapshot {
-		public Canon.State state;
+		public State state;
 		public bool active;
 		public Vector3 position;
 	};

@@ -39,7 +39,7 @@ public class HelpMenu : MonoBehaviour {
 	
 		float x = -scrollView.transform.localPosition.x;
 		
-		m_currentPage = (int)((x + (double)alignmentGrid.cellWidth / 2.0) / alignmentGrid.cellWidth) + 1;
+		m_currentPage = (int)((x + alignmentGrid.cellWidth / 2.0) / alignmentGrid.cellWidth) + 1;
 		pageNumberLabel.text = m_currentPage.ToString() + "/" + m_numberOfPages;
 	
 		if(state == State.LOAD_SCENE) {

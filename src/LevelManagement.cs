@@ -238,14 +238,14 @@ public class LevelManagement : MonoBehaviour
 
     public void ClearHints()
     {
-        HintTag hintTag = (HintTag)GameObject.FindObjectOfType<HintTag>();
+        HintTag hintTag = GameObject.FindObjectOfType<HintTag>();
         // Init(null) detaches the hint label from its target. A HintTag must exist in the scene.
         hintTag.GetComponent<UIFollowTarget>().Init(null);
 
         UILabel label = hintTag.GetComponent<UILabel>();
         label.text = string.Empty;
 
-        ActivateTrigger[] activateTriggers = (ActivateTrigger[])GameObject.FindObjectsOfType<ActivateTrigger>();
+        ActivateTrigger[] activateTriggers = GameObject.FindObjectsOfType<ActivateTrigger>();
         foreach (ActivateTrigger activateTrigger in activateTriggers)
         {
             activateTrigger.SetActive(false);
@@ -1127,7 +1127,7 @@ public class LevelManagement : MonoBehaviour
                 // bodies.
                 PauseTempData tempData = gameObj.GetComponent<PauseTempData>();
                 UIPanel panel = gameObj.GetComponent<UIPanel>();
-                if (panel == (UnityEngine.Object)null)
+                if (panel == null)
                 {
                     if (m_paused)
                     {

@@ -23,7 +23,7 @@ public class PlayerController : MonoBehaviour
     };
 
     // hooks to anchestors
-    private PlayerController.Snapshot snapshot;
+    private Snapshot snapshot;
     private GameObject m_scoreCounter;
     private GameObject m_counterTween;
 

@@ -251,10 +251,10 @@ public class WorldSelect : MonoBehaviour
 			}
 		}
 		
-		float worldstonePercentage = worldstoneCollectables / (float)worldstoneCount;
-		float playgroundPercentage = playgroundCollectables / (float)playgroundCount;
-		float documentsPercentage = documentsCollectables / (float)documentsCount;
-		float secretsPercentage = secretsCollectables / (float)secretsCount;
+		float worldstonePercentage = worldstoneCollectables / worldstoneCount;
+		float playgroundPercentage = playgroundCollectables / playgroundCount;
+		float documentsPercentage = documentsCollectables / documentsCount;
+		float secretsPercentage = secretsCollectables / secretsCount;
 		
 		// The int cast truncates, so 0.999 shows as 99%.
 		labelStoneWorldComplete.text = (int)(worldstonePercentage*100.0f) + "%";
