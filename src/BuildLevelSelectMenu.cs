@@ -394,8 +394,7 @@ public class BuildLevelSelectMenu : MonoBehaviour {
 	
 		SpringPanel springPanel = scrollView.GetComponent<SpringPanel>();
 	
-		Vector3 temp = new Vector3(-alignmentGrid.cellWidth, 0);
-		springPanel.target = springPanel.target + temp;
+		springPanel.target += new Vector3(-alignmentGrid.cellWidth, 0);
 		springPanel.enabled = true;
 	
 	}
@@ -404,8 +403,7 @@ public class BuildLevelSelectMenu : MonoBehaviour {
 	
 		SpringPanel springPanel = scrollView.GetComponent<SpringPanel>();
 	
-		Vector3 temp = new Vector3(alignmentGrid.cellWidth, 0);
-		springPanel.target = springPanel.target + temp;
+		springPanel.target += new Vector3(alignmentGrid.cellWidth, 0);
 		springPanel.enabled = true;
 	
 	}

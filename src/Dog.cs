@@ -106,8 +106,7 @@ public class Dog : MonoBehaviour {
             Rigidbody rigidBody = GetComponent<Rigidbody>();
             rigidBody.isKinematic = true;
             rigidBody.detectCollisions = false;
-            Vector3 pos = transform.position;
-            dogCollectable = Instantiate(collectable, pos, new Quaternion());
+            dogCollectable = Instantiate(collectable, transform.position, new Quaternion());
         }
     }
 }

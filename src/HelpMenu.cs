@@ -69,8 +69,7 @@ public class HelpMenu : MonoBehaviour {
 		SpringPanel springPanel = scrollView.GetComponent<SpringPanel>();
 	
 		if(m_currentPage == 1) {
-			Vector3 temp = new Vector3(-alignmentGrid.cellWidth, 0);
-			springPanel.target = springPanel.target + temp;
+			springPanel.target += new Vector3(-alignmentGrid.cellWidth, 0);
 			springPanel.enabled = true;
 		}
 	
@@ -81,8 +80,7 @@ public class HelpMenu : MonoBehaviour {
 		SpringPanel springPanel = scrollView.GetComponent<SpringPanel>();
 	
 		if(m_currentPage == 2) {
-			Vector3 temp = new Vector3(alignmentGrid.cellWidth, 0);
-			springPanel.target = springPanel.target + temp;
+			springPanel.target += new Vector3(alignmentGrid.cellWidth, 0);
 			springPanel.enabled = true;
 		}
 	

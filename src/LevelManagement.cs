@@ -289,8 +289,7 @@ public class LevelManagement : MonoBehaviour
             return string.Empty;
         }
 
-        string upgrade = m_levelDescriptions[nextLevelIndex].upgrade;
-        return upgrade;
+        return m_levelDescriptions[nextLevelIndex].upgrade;
     }
 
     public LevelDescription[] LevelDescriptions()
@@ -304,22 +303,19 @@ public class LevelManagement : MonoBehaviour
     public int GetDevelopmentLevelBatteries()
     {
         LoadStageList();
-        int batteries = m_levelDescriptions[m_currentLevel].batteries;
-        return batteries;
+        return m_levelDescriptions[m_currentLevel].batteries;
     }
 
     public int GetDevelopmentChargingLevel()
     {
         LoadStageList();
-        int chargingLevel = m_levelDescriptions[m_currentLevel].chargingLevel;
-        return chargingLevel;
+        return m_levelDescriptions[m_currentLevel].chargingLevel;
     }
 
     public int GetDevelopmentCrusher()
     {
         LoadStageList();
-        int crusher = m_levelDescriptions[m_currentLevel].crusher;
-        return crusher;
+        return m_levelDescriptions[m_currentLevel].crusher;
     }
 
     /// <summary>
@@ -333,8 +329,7 @@ public class LevelManagement : MonoBehaviour
             return false;
         }
 
-        bool isHardcore = m_levelDescriptions[m_currentLevel].hardcore;
-        return isHardcore;
+        return m_levelDescriptions[m_currentLevel].hardcore;
     }
 
     public void ResetCamera()
@@ -543,8 +538,7 @@ public class LevelManagement : MonoBehaviour
 
     public void ShowLandingDust(Vector3 position)
     {
-        GameObject instance = null;
-        instance = GetPoolObject(m_dustPool);
+        GameObject instance = GetPoolObject(m_dustPool);
         if (instance)
         {
             instance.SetActive(true);
@@ -555,8 +549,7 @@ public class LevelManagement : MonoBehaviour
 
     public void ShowCloudExplosion(Vector3 position)
     {
-        GameObject instance = null;
-        instance = GetPoolObject(m_cloudExplosionPool);
+        GameObject instance = GetPoolObject(m_cloudExplosionPool);
         if (instance)
         {
             instance.SetActive(true);

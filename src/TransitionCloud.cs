@@ -70,9 +70,7 @@ public class TransitionCloud : MonoBehaviour {
 				if (diff.sqrMagnitude < 0.5f){
 					m_levelManagement.ShowCloudExplosion(transform.position);
 					GameObject levelSavepoint = m_levelManagement.ShowPlayer(transform.position);
-					GameObject camera = GameObject.Find("Main Camera");
-					CameraController cC = camera.GetComponent<CameraController>();
-					cC.SetTarget(levelSavepoint);
+					GameObject.Find("Main Camera").GetComponent<CameraController>().SetTarget(levelSavepoint);
 					
 					// Destroy is deferred to the end of the frame, so the lines below still run.
 					Destroy(this.gameObject);
@@ -109,9 +107,7 @@ public class TransitionCloud : MonoBehaviour {
 		
 		m_state = State.AWARDING;
 		
-		GameObject _gameObject = GameObject.Find("Main Camera");
-		CameraController cc = _gameObject.GetComponent<CameraController>();
-		cc.EndLevel();
+		GameObject.Find("Main Camera").GetComponent<CameraController>().EndLevel();
 	}
 	
 	void StopPlayOnStart () {
