@@ -11,7 +11,7 @@ public class EnergyManager : MonoBehaviour {
     public GameObject batteryObject;
 
     // some variables
-    private float m_eneryAccumulation;
+    private float m_energyAccumulation;
 
     private PlayerController m_playerController;
     private Upgrades m_upgrades;
@@ -51,18 +51,18 @@ public class EnergyManager : MonoBehaviour {
         InitiateBatteries();
     }
 
-    public float GetEneryAccumulation()
+    public float GetEnergyAccumulation()
     {
-        return m_eneryAccumulation;
+        return m_energyAccumulation;
     }
 
     /// <summary>
     /// Calling this with accumulation at or above one charging time charges a slot at once, so set
     /// the battery count first.
     /// </summary>
-    public void SetEneryAccumulation(float eneryAccumulation)
+    public void SetEnergyAccumulation(float energyAccumulation)
     {
-        m_eneryAccumulation = eneryAccumulation;
+        m_energyAccumulation = energyAccumulation;
         UpdateBatteries();
     }
 
@@ -90,7 +90,7 @@ public class EnergyManager : MonoBehaviour {
         if(!m_levelManagement)
         m_levelManagement = GameObject.Find("LevelManagement").GetComponent<LevelManagement>();
         
-        m_eneryAccumulation = 0.0f;
+        m_energyAccumulation = 0.0f;
         m_numberOfChargedBatteries = 0;
 
         m_playerController = gameObject.GetComponent<PlayerController>();
@@ -135,7 +135,7 @@ public class EnergyManager : MonoBehaviour {
             if (m_playerController.state == PlayerController.State.WALK && m_numberOfChargedBatteries < m_upgrades.batteries)
             {
                 // On hardcore levels the multiplier speeds charging; elsewhere it is 1.
-                m_eneryAccumulation += Time.deltaTime * m_playerController.GetHardcoreChargingMultiplier();
+                m_energyAccumulation += Time.deltaTime * m_playerController.GetHardcoreChargingMultiplier();
 
                 isLoading = true;
                 UpdateBatteries();
@@ -155,7 +155,7 @@ public class EnergyManager : MonoBehaviour {
         if (m_numberOfChargedBatteries >= m_upgrades.batteries)
             return;
 
-        float filling = m_eneryAccumulation / m_upgrades.ChargingTime();
+        float filling = m_energyAccumulation / m_upgrades.ChargingTime();
 
         GameObject currentBattery = m_levelManagement.batteries[m_numberOfChargedBatteries];
         Battery currentBatteryScript = currentBattery.GetComponent<Battery>();
@@ -174,9 +174,9 @@ public class EnergyManager : MonoBehaviour {
 
         // Only one slot is completed per call, so an accumulation of several charging times
         // spreads over later calls.
-        if (m_eneryAccumulation >= m_upgrades.ChargingTime())
+        if (m_energyAccumulation >= m_upgrades.ChargingTime())
         {
-            m_eneryAccumulation -= m_upgrades.ChargingTime();
+            m_energyAccumulation -= m_upgrades.ChargingTime();
 
             Battery battery = m_levelManagement.batteries[m_numberOfChargedBatteries].GetComponent<Battery>();
             battery.filling.GetComponent<tk2dUISpriteAnimator>().Play();
@@ -198,7 +198,7 @@ public class EnergyManager : MonoBehaviour {
     {
         if (m_numberOfChargedBatteries < m_upgrades.batteries)
         {
-            m_eneryAccumulation += m_upgrades.ChargingTime();
+            m_energyAccumulation += m_upgrades.ChargingTime();
             UpdateBatteries();
         } 
     }

@@ -9,7 +9,7 @@ public class GoogleCloud : MonoBehaviour
 	public static int numberOfLevelsWorld3;
 	public static int numberOfLevelsWorld4;
 	
-	public static bool cloudSavePermisssion;
+	public static bool cloudSavePermission;
 
 	public static void Init()
 	{
@@ -71,7 +71,7 @@ public class GoogleCloud : MonoBehaviour
 	{ 
 		// Stays false until the cloud snapshot was loaded or found absent, so an empty local state
 		// cannot overwrite cloud progress.
-		if (cloudSavePermisssion)
+		if (cloudSavePermission)
 		{ 
 			JSONClass node = new JSONClass();
 			node.Add("iap_complete_secret_of_the_wind", new JSONData(getPlayerPrefsInt("iap_complete_secret_of_the_wind")));
@@ -175,12 +175,12 @@ public class GoogleCloud : MonoBehaviour
 		int width = 2;
 		int height = 2;
 		
-		var _Screen	= new Texture2D(width, height, TextureFormat.RGB24, false);
-		string     _Discription = "Modified data at: " + System.DateTime.Now.ToString("MM/dd/yyyy H:mm:ss");
-		string     _FileName    = "BA_PlayerPrefs";
+		var screenshot	= new Texture2D(width, height, TextureFormat.RGB24, false);
+		string     description = "Modified data at: " + System.DateTime.Now.ToString("MM/dd/yyyy H:mm:ss");
+		string     fileName    = "BA_PlayerPrefs";
 		
-		GooglePlaySavedGamesManager.Instance.CreateNewSnapshot(_FileName,  _Discription, _Screen, playerPrefsJSON, 0);
-		Destroy(_Screen);
+		GooglePlaySavedGamesManager.Instance.CreateNewSnapshot(fileName,  description, screenshot, playerPrefsJSON, 0);
+		Destroy(screenshot);
 	}
 	
 	private static void SetIAP(string product, JSONNode node)
@@ -310,7 +310,7 @@ public class GoogleCloud : MonoBehaviour
 	/// </summary>
 	private static void ActionAvailableGameSavesLoaded(GooglePlayResult result)
 	{
-		bool snapshotExistant = false;
+		bool snapshotExists = false;
 
 		if (result.IsSucceeded)
 		{
@@ -319,7 +319,7 @@ public class GoogleCloud : MonoBehaviour
 			{
 				if (snapshot.Title == "BA_PlayerPrefs")
 				{
-					snapshotExistant = true;
+					snapshotExists = true;
 
 					break;
 				}
@@ -327,9 +327,9 @@ public class GoogleCloud : MonoBehaviour
 		}
 		
 		//If the listing shows no snapshot with the title, then a new one may be created
-		if(result.IsSucceeded && !snapshotExistant)
+		if(result.IsSucceeded && !snapshotExists)
 		{
-			cloudSavePermisssion = true;
+			cloudSavePermission = true;
 		}
 	}
 
@@ -348,7 +348,7 @@ public class GoogleCloud : MonoBehaviour
 			LoadPlayerPrefsFromJSON(result.Snapshot.stringData);	
 
 			// Saving is allowed only after the cloud data has been merged in first.
-			cloudSavePermisssion = true;
+			cloudSavePermission = true;
 		}
 	}
 	

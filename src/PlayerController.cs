@@ -577,7 +577,7 @@ public class PlayerController : MonoBehaviour
         snapshot.isKinematic = m_rigidBody.isKinematic;
 
         snapshot.numberOfChargedBatteries = m_energyManager.GetNumberOfChargedBatteries();
-        snapshot.eneryAccumulation = m_energyManager.GetEneryAccumulation();
+        snapshot.energyAccumulation = m_energyManager.GetEnergyAccumulation();
 
         snapshot.collected = collected;
     }
@@ -597,7 +597,7 @@ public class PlayerController : MonoBehaviour
         m_rigidBody.isKinematic = snapshot.isKinematic;
 
         m_energyManager.SetNumberOfChargedBatteries(snapshot.numberOfChargedBatteries);
-        m_energyManager.SetEneryAccumulation(snapshot.eneryAccumulation);
+        m_energyManager.SetEnergyAccumulation(snapshot.energyAccumulation);
 
         collected = snapshot.collected;
         UpdateScores();
@@ -677,7 +677,7 @@ public class PlayerController : MonoBehaviour
         public bool detectCollisions;
         public bool isKinematic;
         public int numberOfChargedBatteries;
-        public float eneryAccumulation;
+        public float energyAccumulation;
         public int collected;
     };
 }

@@ -15,17 +15,17 @@ public class PopBalloon : MonoBehaviour
 	
 	private void OnTriggerEnter(Collider other) 
 	{
-		PlayerController contoller 	= other.gameObject.GetComponent<PlayerController>();
-		Rigidbody parentRigidbody 	= other.gameObject.GetComponent<Rigidbody>();
+		PlayerController controller 	= other.gameObject.GetComponent<PlayerController>();
+		Rigidbody playerRigidbody 	= other.gameObject.GetComponent<Rigidbody>();
 		
-		if(contoller)
+		if(controller)
 		{
 			//Explode Balloon
 			sprite.GetComponent<tk2dSpriteAnimator>().Play("Dog_Explode");
 			// Turning gravity on lets the popped balloon's parent body fall, and the touching
 			// player is stopped dead.
 			m_parentRigidbody.useGravity = true;
-			parentRigidbody.velocity = Vector3.zero;
+			playerRigidbody.velocity = Vector3.zero;
 			// From here on touching the parent no longer kills.
 			dogDeath.SetIsDeadly(false);
 		}			

@@ -17,7 +17,7 @@ public abstract class GameTest
 		BillingManager.simulatedIAP_World_3 = BillingManager.simulatedIAP_World_4 = false;
 		BillingManager.simulatedShare2 = BillingManager.simulatedShare3 = BillingManager.simulatedShare4 = false;
 		StartMenu.audioControllerObject = null;
-		GoogleCloud.cloudSavePermisssion = false;
+		GoogleCloud.cloudSavePermission = false;
 		LevelManagement.levelToLoad = 0;
 		LevelManagement.m_currentLevel = 0;
 		LevelManagement.IgnoreStartCutscene = false;
