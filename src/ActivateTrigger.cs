@@ -4,16 +4,16 @@ public class ActivateTrigger : MonoBehaviour {
 
 	public TriggerType triggerType = TriggerType.ACTIVATE;
 
-	UILabel tM;
-	HintTag hT;
+	UILabel m_label;
+	HintTag m_hintTag;
 	bool isVisible = false;
 
 	public MeshRenderer[] meshesLinked;
 
 	void Start () 
 	{
-		hT = FindObjectOfType<HintTag> ();
-		tM = hT.GetComponent<UILabel> ();
+		m_hintTag = FindObjectOfType<HintTag> ();
+		m_label = m_hintTag.GetComponent<UILabel> ();
 		// Hint meshes start hidden until the player enters an ACTIVATE trigger.
 		SetActive (false);
 	}
@@ -36,7 +36,7 @@ public class ActivateTrigger : MonoBehaviour {
 			else{
 				// A DEACTIVATE zone also clears the shared hint label text.
 				SetActive(false);
-				tM.text = string.Empty;
+				m_label.text = string.Empty;
 			}
 		}
 	}

@@ -14,11 +14,11 @@ public class AnimationSoundTrigger : MonoBehaviour
 		if(clip.frames[frame].eventInt == 1)
 		{
 
-			float distSqr = Mathf.Abs(transform.position.x - Camera.main.transform.position.x);
+			float distance = Mathf.Abs(transform.position.x - Camera.main.transform.position.x);
 			float maxDist = 50.0f;
 
 			// Only horizontal distance to the camera counts.
-			if(distSqr < maxDist)
+			if(distance < maxDist)
 			{
 				AudioController.Play(clip.frames[frame].eventInfo);
 			}

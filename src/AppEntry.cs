@@ -24,19 +24,19 @@ public class AppEntry : MonoBehaviour {
 		TextAsset textAsset = (TextAsset) Resources.Load("Localization", typeof(TextAsset)); 
 		Localization.LoadCSV(textAsset, false);
 
-		foreach(string i in supportedLanguages)
+		foreach(string language in supportedLanguages)
 		{
-			if(i == Application.systemLanguage.ToString())
+			if(language == Application.systemLanguage.ToString())
 			{
 				// Chinese is skipped, so it falls back to English below.
-				if(i == SystemLanguage.Chinese.ToString())
+				if(language == SystemLanguage.Chinese.ToString())
 					continue;
 
-				Localization.language = i;
-				PlayerPrefs.SetString("Language", i);
+				Localization.language = language;
+				PlayerPrefs.SetString("Language", language);
 
 				// systemLanguage is set only on a match; the English fallback leaves it unchanged.
-				Localization.systemLanguage = i;
+				Localization.systemLanguage = language;
 
 				foundLanguage = true;
 				break;

@@ -242,8 +242,8 @@ public class BuildLevelSelectMenu : MonoBehaviour {
 							PlayerPrefs.Save();
 						}
 					
-						int debugvalue = (int)(PlayerPrefs.GetFloat(currentKey) * 100);
-						ShowStars(buttonInstance, debugvalue);
+						int scorePercent = (int)(PlayerPrefs.GetFloat(currentKey) * 100);
+						ShowStars(buttonInstance, scorePercent);
 					} else {
 						buttonInstance.collider.enabled = false;
 						ShowLock(buttonInstance);

@@ -6,10 +6,10 @@ public class CloudEventHandler : MonoBehaviour {
 	LevelManagement m_levelManagement;
 
 	void Start () {
-		GameObject temp = GameObject.Find("PauseMenu");
+		GameObject pauseMenuObject = GameObject.Find("PauseMenu");
 		
-		if(temp) {
-			m_pauseMenu = temp.GetComponent<PauseMenu>();
+		if(pauseMenuObject) {
+			m_pauseMenu = pauseMenuObject.GetComponent<PauseMenu>();
 			m_levelManagement = GameObject.Find("LevelManagement").GetComponent<LevelManagement>();
 		}
 	}

@@ -2,12 +2,12 @@ using UnityEngine;
 
 public class HintTag : MonoBehaviour
 {
-    private UILabel uiL;
+    private UILabel m_label;
 
     void Start()
     {
         // Requires a UILabel on the same object; without one the next line throws.
-        uiL = this.GetComponent<UILabel>();
-        uiL.text = string.Empty;
+        m_label = this.GetComponent<UILabel>();
+        m_label.text = string.Empty;
     }
 }

@@ -881,9 +881,9 @@ public class LevelManagement : MonoBehaviour
         {
             Vector3 startPosition = startPoint.GetComponent<Transform>().position;
 
-            TransitionCloud transCloud1 = currentlyUsedTransitionCloud.GetComponent<TransitionCloud>();
-            transCloud1.SetState(TransitionCloud.State.DELIVER);
-            transCloud1.target = startPosition;
+            TransitionCloud transCloud = currentlyUsedTransitionCloud.GetComponent<TransitionCloud>();
+            transCloud.SetState(TransitionCloud.State.DELIVER);
+            transCloud.target = startPosition;
         }
         else
         {
@@ -891,9 +891,9 @@ public class LevelManagement : MonoBehaviour
             GameObject tapPoint = GameObject.Find("TapPoint");
             Vector3 tapPosition = tapPoint.GetComponent<Transform>().position;
 
-            TransitionCloud transCloud2 = currentlyUsedTransitionCloud.GetComponent<TransitionCloud>();
-            transCloud2.SetState(TransitionCloud.State.AWARDING);
-            transCloud2.target = tapPosition;        
+            TransitionCloud transCloud = currentlyUsedTransitionCloud.GetComponent<TransitionCloud>();
+            transCloud.SetState(TransitionCloud.State.AWARDING);
+            transCloud.target = tapPosition;        
         }
     }
 
@@ -909,9 +909,9 @@ public class LevelManagement : MonoBehaviour
         GameObject startCloud = Instantiate(transitionCloud, startPosition, new Quaternion()) as GameObject;
         startCloud.GetComponent<Transform>().position = startPosition + Vector3.left * 15;
         startCloud.name = "StartCloud";
-        TransitionCloud transCloud1 = startCloud.GetComponent<TransitionCloud>();
-        transCloud1.SetState(TransitionCloud.State.DELIVER);
-        transCloud1.target = startPosition;
+        TransitionCloud transCloud = startCloud.GetComponent<TransitionCloud>();
+        transCloud.SetState(TransitionCloud.State.DELIVER);
+        transCloud.target = startPosition;
 
         m_mainCamera = GameObject.Find("Main Camera");
         CameraController cameraCtrl = m_mainCamera.GetComponent<CameraController>();
@@ -927,10 +927,10 @@ public class LevelManagement : MonoBehaviour
         GameObject endPoint = GameObject.Find("EndPoint");
         if (endPoint)
         {
-            GameObject startCloud = Instantiate(transitionCloud, endPoint.GetComponent<Transform>().position, new Quaternion()) as GameObject;
-            startCloud.name = "EndCloud";
-            TransitionCloud transCloud2 = startCloud.GetComponent<TransitionCloud>();
-            transCloud2.SetState(TransitionCloud.State.WAITING);
+            GameObject endCloud = Instantiate(transitionCloud, endPoint.GetComponent<Transform>().position, new Quaternion()) as GameObject;
+            endCloud.name = "EndCloud";
+            TransitionCloud transCloud = endCloud.GetComponent<TransitionCloud>();
+            transCloud.SetState(TransitionCloud.State.WAITING);
             Destroy(endPoint);
         }
     }

@@ -69,8 +69,8 @@ public class TransitionCloud : MonoBehaviour {
 				transform.position = transform.position + diff * Time.deltaTime *2.0f;
 				if (diff.sqrMagnitude < 0.5f){
 					m_levelManagement.ShowCloudExplosion(transform.position);
-					GameObject levelSavepoint = m_levelManagement.ShowPlayer(transform.position);
-					GameObject.Find("Main Camera").GetComponent<CameraController>().SetTarget(levelSavepoint);
+					GameObject deliveredPlayer = m_levelManagement.ShowPlayer(transform.position);
+					GameObject.Find("Main Camera").GetComponent<CameraController>().SetTarget(deliveredPlayer);
 					
 					// Destroy is deferred to the end of the frame, so the lines below still run.
 					Destroy(this.gameObject);
