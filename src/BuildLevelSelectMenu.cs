@@ -42,7 +42,7 @@ public class BuildLevelSelectMenu : MonoBehaviour {
 
 	private void CalculateButtonPosition() {
 		
-		buttonPositions = new Vector3[10];
+		buttonPositions = new Vector3[m_numberOfPageLevels];
 		
 		float firstLinePositionY = 88.25f;
 		float firstLinePositionX = -344.0f;
